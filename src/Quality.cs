@@ -1,0 +1,10 @@
+namespace LiveCharts.Geared
+{
+    /// <summary>
+    /// The drawing quality of a geared series.
+    /// </summary>
+    public enum Quality
+    {
+        High
+    }
+}
