@@ -38,10 +38,10 @@ namespace LiveCharts.Geared
         /// </summary>
         private static readonly Dictionary<Chart, bool> ChartTrackers = new Dictionary<Chart, bool>();
         /// <summary>
-        /// Static per closed generic type, so it holds the chart most recently initialized by any
-        /// GearedValues of the same T.
+        /// The chart this collection was last initialized on; Dispose removes its entry from
+        /// ChartTrackers.
         /// </summary>
-        private static Chart _chart;
+        private Chart _chart;
         private DateTime _lastMouseHoverTime = DateTime.MinValue;
         private Random _rnd = new Random();
         #endregion
@@ -55,7 +55,6 @@ namespace LiveCharts.Geared
         {
             Trackers = new Dictionary<ISeriesView, PointTracker>();
             NoisyCollectionChanged += OnNoisyCollectionChanged;
-            // The collection constructor leaves these properties at their type defaults.
             EvaluatesLimits = true;
             Quality = Quality.High;
         }
@@ -68,6 +67,8 @@ namespace LiveCharts.Geared
         {
             Trackers = new Dictionary<ISeriesView, PointTracker>();
             NoisyCollectionChanged += OnNoisyCollectionChanged;
+            EvaluatesLimits = true;
+            Quality = Quality.High;
         }
         #endregion
 
@@ -201,7 +202,7 @@ namespace LiveCharts.Geared
             // collection. That side then falls back to 0 for a minimum or 1 for a maximum, so the
             // limits stay finite.
             minX = double.IsInfinity(minX) ? 0 : minX;
-            maxX = double.IsInfinity(minY) ? 1 : maxX;
+            maxX = double.IsInfinity(maxX) ? 1 : maxX;
             minY = double.IsInfinity(minY) ? 0 : minY;
             maxY = double.IsInfinity(maxY) ? 1 : maxY;
             minW = double.IsInfinity(minW) ? 0 : minW;
