@@ -108,7 +108,7 @@ namespace LiveCharts.Charts
         }
     }
 
-    public class IndexedPointEvaluator<T> : IPointEvaluator<T>
+    internal class IndexedPointEvaluator<T> : IPointEvaluator<T>
     {
         private readonly SeriesOrientation _orientation;
 

@@ -9,6 +9,7 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using LiveCharts.Charts;
 using LiveCharts.Definitions.Series;
+using LiveCharts.Dtos;
 
 namespace LiveCharts.Wpf
 {
@@ -77,7 +78,7 @@ namespace LiveCharts.Wpf.Charts.Base
             Content = _canvas;
             _canvas.Children.Add(DrawMargin);
             DrawMargin.SizeChanged += (sender, e) =>
-                Model.DrawMargin = new Dtos.CoreRectangle(0, 0, e.NewSize.Width, e.NewSize.Height);
+                Model.DrawMargin = new CoreRectangle(0, 0, e.NewSize.Width, e.NewSize.Height);
             TooltipTimeoutTimer.Tick += (sender, e) =>
             {
                 TooltipTimeoutTimer.Stop();
