@@ -43,6 +43,7 @@ namespace LiveCharts.Charts
         /// </summary>
         public void Run(bool restartView = false, bool force = false)
         {
+            var area = _chart.DrawMargin;
             foreach (var series in _chart.Series)
             {
                 var values = series.Values;
@@ -52,7 +53,6 @@ namespace LiveCharts.Charts
                 foreach (var point in values.GetPoints(series))
                 {
                     if (point.View != null) continue;
-                    var area = _chart.DrawMargin;
                     var x = Scale(point.X, tracker.XLimit, area.Width);
                     var y = area.Height - Scale(point.Y, tracker.YLimit, area.Height);
                     point.View = new PointView(new CoreRectangle(x - PointRadius, y - PointRadius,
