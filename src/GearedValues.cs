@@ -39,7 +39,7 @@ namespace LiveCharts.Geared
         private static readonly Dictionary<Chart, bool> ChartTrackers = new Dictionary<Chart, bool>();
         /// <summary>
         /// The chart this collection was last initialized on; Dispose removes its entry from
-        /// ChartTrackers.
+        /// ChartTrackers and unhooks this collection's mouse handlers from it.
         /// </summary>
         private Chart _chart;
         private DateTime _lastMouseHoverTime = DateTime.MinValue;
@@ -304,7 +304,12 @@ namespace LiveCharts.Geared
             // After this, Trackers is null, and any call that reaches GetTracker throws a
             // NullReferenceException.
             Trackers = null;
-            if (_chart != null) ChartTrackers.Remove(_chart);
+            if (_chart != null)
+            {
+                ChartTrackers.Remove(_chart);
+                _chart.MouseMove -= ChartOnMouseMove;
+                _chart.MouseDown -= ChartOnMouseDown;
+            }
             _chart = null;
         }
         #endregion
