@@ -322,10 +322,9 @@ namespace LiveCharts.Geared
 
             // When the model, chart or axes are not set up yet, no points are returned outside the
             // designer.
-            var firstInvocation = view.Model == null || view.Model.Chart == null ||
-                                  view.Model.Chart.AxisX == null || view.Model.Chart.AxisY == null ||
-                                  view.Model.Chart.AxisX.Any(x => x == null);
-            var invalidReferences = firstInvocation;
+            var invalidReferences = view.Model == null || view.Model.Chart == null ||
+                                    view.Model.Chart.AxisX == null || view.Model.Chart.AxisY == null ||
+                                    view.Model.Chart.AxisX.Any(x => x == null);
 
             if (invalidReferences)
             {
