@@ -423,7 +423,7 @@ namespace LiveCharts.Geared
 
         private void CheckOverFlow()
         {
-            (Trackers.Keys).ForEach(series =>
+            Trackers.Keys.ForEach(series =>
             {
                 series.Model.Chart.Updater.Run(false, false);
             });
@@ -431,7 +431,7 @@ namespace LiveCharts.Geared
 
         private void PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            (Trackers.Keys).ForEach(series =>
+            Trackers.Keys.ForEach(series =>
             {
                 series.Model.Chart.Updater.Run(false, false);
             });
@@ -471,7 +471,7 @@ namespace LiveCharts.Geared
             // No redraw happens while any tracked series or its chart is missing.
             if (!Trackers.Keys.All(series => series != null && series.Model.Chart != null)) return;
 
-            (Trackers.Keys).ForEach(series =>
+            Trackers.Keys.ForEach(series =>
             {
                 series.Model.Chart.Updater.Run(false, false);
             });
@@ -562,7 +562,7 @@ namespace LiveCharts.Geared
                         Series = new SeriesViewModel
                         {
                             PointGeometry = ((Series) point.SeriesView).PointGeometry ?? Geometry.Parse("M0,0 L1,0"),
-                            Fill = (Series) point.SeriesView is IFondeable &&
+                            Fill = point.SeriesView is IFondeable &&
                                    !(point.SeriesView is IVerticalStackedAreaSeriesView) &&
                                    !(point.SeriesView is IStackedAreaSeriesView)
                                 ? ((IFondeable) point.SeriesView).PointForeground
