@@ -52,8 +52,8 @@ namespace LiveCharts.Geared
                 if (isObservable)
                 {
                     var observable = (IObservableChartPoint) item;
-                    observable.PointChanged -= CheckOverFlow;
-                    observable.PointChanged += CheckOverFlow;
+                    observable.PointChanged -= OnPointChanged;
+                    observable.PointChanged += OnPointChanged;
                 }
 
                 if (isNotifyPropertyChanged)

@@ -421,7 +421,7 @@ namespace LiveCharts.Geared
             return cPoint;
         }
 
-        private void CheckOverFlow()
+        private void OnPointChanged()
         {
             Trackers.Keys.ForEach(series =>
             {
